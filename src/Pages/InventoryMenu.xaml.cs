@@ -1,4 +1,3 @@
-using NavWMS.API.NavWSRef;
 using NavWMS.Process;
 using System;
 using Xamarin.Forms;

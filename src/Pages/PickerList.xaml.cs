@@ -8,6 +8,12 @@ using NavWMS.Process;
 
 namespace NavWMS.Pages
 {
+    public class Picker
+    {
+        public string Code { get; set; }
+        public string Nom { get; set; }
+    }
+
     public partial class PickerList : ContentPage
     {
         AppSetup MySetup;
