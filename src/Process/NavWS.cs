@@ -269,6 +269,35 @@ namespace NavWMS.Process
             return false;
         }
         /// <summary>
+        /// Prefixes of the last CallWSPDA answer: x for the codeunit, z for the XMLport.
+        /// </summary>
+        public XmlNamespaceManager Ns;
+
+        /// <summary>
+        /// Sends Operation to codeunit WSPDA with Params (built with AddValue, prefixes wsp and x50 for
+        /// XMLport x&lt;XmlPort&gt;) and returns its Operation_Result element; throws with the error text.
+        /// </summary>
+        public async Task<XmlNode> CallWSPDA(String Operation, String Params, String XmlPort, AppSetup MySetup)
+        {
+            string Req = NewRequest("<wsp:" + Operation + ">" + Params + "</wsp:" + Operation + ">",
+                                    "xmlns:wsp=\"urn:microsoft-dynamics-schemas/codeunit/WSPDA\" xmlns:x50=\"urn:microsoft-dynamics-nav/xmlports/x" + XmlPort + "\"");
+            MemoryStream ms = await SendAsyncRequest(Req, "Codeunit/WSPDA", Operation, MySetup);
+            if (!RespOk(ms))
+            {
+                throw new Exception(new StreamReader(ms).ReadToEnd().Substring(6));
+            }
+
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.Load(ms);
+            Ns = new XmlNamespaceManager(doc.NameTable);
+            Ns.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
+            Ns.AddNamespace("x", "urn:microsoft-dynamics-schemas/codeunit/WSPDA");
+            Ns.AddNamespace("z", "urn:microsoft-dynamics-nav/xmlports/x" + XmlPort);
+            return doc.SelectSingleNode("/s:Envelope/s:Body/x:" + Operation + "_Result", Ns);
+        }
+
+        /// <summary>
         /// NavObjectSchema is inserted as raw attribute text and must include the xmlns declaration
         /// for the body's namespace.
         /// </summary>

@@ -57,6 +57,15 @@ namespace NavWSStub
             listener.Close();
         }
 
+        /// <summary>The quantity of itemNo in bin of location, as the tests read it.</summary>
+        public int Quantity(string location, string bin, string itemNo)
+        {
+            lock (data)
+            {
+                return Stock(location, bin).Where(s => (string)s.Attribute("Item") == itemNo).Sum(s => (int)s.Attribute("Qty"));
+            }
+        }
+
         void Answer(HttpListenerContext ctx)
         {
             int status = 200;

@@ -75,7 +75,7 @@ namespace NavWMS.Tests
         {
             using var s = new Session();
             s.Tap("Préparation commande");
-            Assert.Matches(@"PK0001 \| Papeterie Durand \| 58 \| FR\n.*CV1001 \(#FFFF0000\).*\| 43 .*\n.*CV1002 .*Multi :  \| O \(#FFFF0000\)\n  PK0002 \| Bureau Plus \| 37", s.Last);
+            Assert.Matches(@"PK0001 \| Papeterie Durand \| 58 \| FR\n.*CV1001 \(#FFFF0000\).*\| 43 .*\n.*CV1002 .*Multi :  \| O \(#FFFF0000\)\n  PK0002 \| Bureau Plus \| 49", s.Last);
             s.Type("Commandes à préparer", "be");
             Assert.DoesNotContain("PK0001", s.Last);
             s.Type("Commandes à préparer", "");

@@ -1,0 +1,48 @@
+using System;
+using NavWMS.Process;
+using Xamarin.Forms.Xaml;
+
+namespace NavWMS.Pages
+{
+    /// <summary>
+    /// Takes items out of stock: MoveItem with no bin to put them into.
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OutItemTakeScanRef : ScanPage
+    {
+        bool isPicking;
+
+        public OutItemTakeScanRef()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Picking: the items leave the item's pick bin, shown and not scanned.
+        /// </summary>
+        public OutItemTakeScanRef(ref AppSetup CurrSetup, bool Picking) : this()
+        {
+            MySetup = CurrSetup;
+            isPicking = Picking;
+            Bin.IsEnabled = !Picking;
+        }
+
+        async void ScanRef(object sender, EventArgs e)
+        {
+            if (await ReadItem(Ref, Desc) && isPicking)
+            {
+                Bin.Text = CurrItem.PickBin;
+            }
+        }
+
+        async void Validate(object sender, EventArgs e)
+        {
+            int Qty = await Ready(Bin, Qte);
+            if (Qty > 0 && await MoveItem(CurrItem.No, Qty, Bin.Text, ""))
+            {
+                NextItem(Ref, Desc, Qte);
+                Bin.Text = "";
+            }
+        }
+    }
+}
