@@ -31,16 +31,12 @@ namespace NavWMS.Pages
         async void ScanRef(object sender, EventArgs e)
         {
             NavItem Item = await ScanItem(Ref);
-            if (Item == null)
-            {
-                return;
-            }
 
-            No.Text = Item.No;
-            Desc.Text = Item.Description;
-            Unit.Text = "Unité : " + Item.UOM + " de " + Item.QtyPer;
-            PickBin.Text = "Picking : " + Item.PickBin;
-            Bins.ItemsSource = Item.Bins;
+            No.Text = Item?.No;
+            Desc.Text = Item?.Description;
+            Unit.Text = Item == null ? "" : "Unité : " + Item.UOM + " de " + Item.QtyPer;
+            PickBin.Text = Item == null ? "" : "Picking : " + Item.PickBin;
+            Bins.ItemsSource = Item?.Bins;
         }
     }
 }

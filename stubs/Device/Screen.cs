@@ -127,6 +127,11 @@ namespace DeviceStandIn
         {
             if (e is VisualElement visual && !visual.IsVisible)
                 return;
+            if (e is Entry locked && !locked.IsEnabled)
+            {
+                text.AppendLine(indent + "saisie : " + locked.Text + " (verrouillée)");
+                return;
+            }
             var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (tap != null)
             {
@@ -142,8 +147,7 @@ namespace DeviceStandIn
                     return;
                 case Entry entry:
                     text.AppendLine(indent + "[" + Number(t => { entry.Text = t; ((IEntryController)entry).SendCompleted(); })
-                                    + "] saisie : " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text)
-                                    + (entry.IsEnabled ? "" : " (verrouillée)"));
+                                    + "] saisie : " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text));
                     return;
                 case SearchBar search:
                     text.AppendLine(indent + "[" + Number(t => { search.Text = t; ((ISearchBarController)search).OnSearchButtonPressed(); })
@@ -177,7 +181,7 @@ namespace DeviceStandIn
                     return;
             }
             foreach (Element child in ((IElementController)e).LogicalChildren)
-                Write(child, indent + (e is Layout<View> ? "" : ""));
+                Write(child, indent);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace NavWMS.Tests
             s.Tap("Réappro");
             s.Tap("Produits à ranger");
             s.Tap("70004");
-            Assert.Contains("70004 - Agrafeuse de bureau\nQuantité :\n[2] saisie : 4\nEmplacement de rangement :\n[3] saisie : A-02-02 (verrouillée)", s.Last);
+            Assert.Contains("70004 - Agrafeuse de bureau\nQuantité :\n[2] saisie : 4\nEmplacement de rangement :\nsaisie : A-02-02 (verrouillée)", s.Last);
             s.Tap("Valider");
             Assert.Contains("=== Produits à ranger ===", s.Last);
             Assert.Equal(5, s.Server.Quantity("LYON", "A-02-02", "70004"));
