@@ -146,11 +146,11 @@ namespace DeviceStandIn
                                     + "] bouton " + Shown(b.Text));
                     return;
                 case Entry entry:
-                    text.AppendLine(indent + "[" + Number(t => { entry.Text = t; ((IEntryController)entry).SendCompleted(); })
+                    text.AppendLine(indent + "[" + Number(t => { if (t == null) return; entry.Text = t; ((IEntryController)entry).SendCompleted(); })
                                     + "] saisie : " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text));
                     return;
                 case SearchBar search:
-                    text.AppendLine(indent + "[" + Number(t => { search.Text = t; ((ISearchBarController)search).OnSearchButtonPressed(); })
+                    text.AppendLine(indent + "[" + Number(t => { if (t == null) return; search.Text = t; ((ISearchBarController)search).OnSearchButtonPressed(); })
                                     + "] recherche : " + search.Text);
                     return;
                 case Label _:
