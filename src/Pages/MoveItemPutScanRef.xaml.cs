@@ -10,7 +10,6 @@ namespace NavWMS.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MoveItemPutScanRef : ScanPage
     {
-        bool isPicking;
         bool fromList;
 
         public MoveItemPutScanRef()
@@ -18,9 +17,6 @@ namespace NavWMS.Pages
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Picking: the bin is the item's pick bin, shown and not scanned.
-        /// </summary>
         public MoveItemPutScanRef(ref AppSetup CurrSetup, bool Picking) : this()
         {
             MySetup = CurrSetup;
@@ -42,10 +38,7 @@ namespace NavWMS.Pages
 
         async void ScanRef(object sender, EventArgs e)
         {
-            if (await ReadItem(Ref, Desc) && isPicking)
-            {
-                Bin.Text = CurrItem.PickBin;
-            }
+            await ReadItem(Ref, Desc, Bin);
         }
 
         async void Validate(object sender, EventArgs e)

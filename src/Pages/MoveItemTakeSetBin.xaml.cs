@@ -10,16 +10,11 @@ namespace NavWMS.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MoveItemTakeSetBin : ScanPage
     {
-        bool isPicking;
-
         public MoveItemTakeSetBin()
         {
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Picking: the bin is the item's pick bin, not scanned.
-        /// </summary>
         public MoveItemTakeSetBin(ref AppSetup CurrSetup, bool Picking) : this()
         {
             MySetup = CurrSetup;
@@ -29,10 +24,7 @@ namespace NavWMS.Pages
 
         async void ScanRef(object sender, EventArgs e)
         {
-            if (await ReadItem(Ref, Desc) && isPicking)
-            {
-                Bin.Text = CurrItem.PickBin;
-            }
+            await ReadItem(Ref, Desc, Bin);
         }
 
         async void Validate(object sender, EventArgs e)

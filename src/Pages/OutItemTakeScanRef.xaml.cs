@@ -10,16 +10,11 @@ namespace NavWMS.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OutItemTakeScanRef : ScanPage
     {
-        bool isPicking;
-
         public OutItemTakeScanRef()
         {
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Picking: the items leave the item's pick bin, shown and not scanned.
-        /// </summary>
         public OutItemTakeScanRef(ref AppSetup CurrSetup, bool Picking) : this()
         {
             MySetup = CurrSetup;
@@ -29,10 +24,7 @@ namespace NavWMS.Pages
 
         async void ScanRef(object sender, EventArgs e)
         {
-            if (await ReadItem(Ref, Desc) && isPicking)
-            {
-                Bin.Text = CurrItem.PickBin;
-            }
+            await ReadItem(Ref, Desc, Bin);
         }
 
         async void Validate(object sender, EventArgs e)

@@ -18,8 +18,6 @@ namespace NavWMS.Pages
             public string PickBin { get; set; }
         }
 
-        bool isPicking;
-
         public ReceiptScanRef()
         {
             InitializeComponent();

@@ -111,13 +111,21 @@ namespace NavWMS.Pages
         protected NavItem CurrItem;
 
         /// <summary>
-        /// Looks up the item scanned in Ref and shows it in Desc.
+        /// Picking: the bin is the item's pick bin, shown and not scanned.
         /// </summary>
-        protected async Task<bool> ReadItem(Entry Ref, Label Desc)
+        protected bool isPicking;
+
+        /// <summary>
+        /// Looks up the item scanned in Ref and shows it in Desc; with isPicking its pick bin goes into Bin.
+        /// </summary>
+        protected async Task ReadItem(Entry Ref, Label Desc, Entry Bin = null)
         {
             CurrItem = await ScanItem(Ref);
             Desc.Text = CurrItem == null ? "" : CurrItem.No + " - " + CurrItem.Description;
-            return CurrItem != null;
+            if (CurrItem != null && isPicking)
+            {
+                Bin.Text = CurrItem.PickBin;
+            }
         }
 
         /// <summary>
