@@ -31,9 +31,12 @@ namespace NavWMS.Pages
             {
                 Title = orders[0].PickNo;
                 Customer.Text = orders[0].Customer + " (" + orders[0].CustNo + ") - " + orders[0].Country;
-                Infos.Text = string.Join("\n", new[] { orders[0].PickingInfo }.Concat(orders.SelectMany(g => g)
-                                         .Select(o => o.OrderNo + " : " + string.Join(" / ", new[] { o.InternalInfo, o.WarehouseInfo }.Where(i => i != ""))))
-                                         .Where(i => !string.IsNullOrEmpty(i)));
+                List<string> Info = new List<string> { orders[0].PickingInfo };
+                foreach (mySalesOrder Order in orders.SelectMany(g => g))
+                {
+                    Info.Add(Order.OrderNo + " : " + string.Join(" / ", new[] { Order.InternalInfo, Order.WarehouseInfo }.Where(i => i != "")));
+                }
+                Infos.Text = string.Join("\n", Info.Where(i => i != ""));
             }
             GetPickLines();
         }
