@@ -8,13 +8,12 @@ using Xamarin.Forms;
 namespace NavWMS.Pages
 {
     /// <summary>
-    /// The Item record of GetItem (XMLport 50031): EAN, UOM and QtyPer are those of the scanned EAN.
+    /// The Item record of GetItem (XMLport 50031): UOM and QtyPer are those of the scanned EAN.
     /// </summary>
     public class NavItem
     {
         public string No { get; set; }
         public string Description { get; set; }
-        public string EAN { get; set; }
         public string UOM { get; set; }
         public int QtyPer { get; set; }
         public string PickBin { get; set; }
@@ -79,7 +78,6 @@ namespace NavWMS.Pages
                 {
                     No = Node.SelectSingleNode("z:ItemNo", WS.Ns).InnerText,
                     Description = Node.SelectSingleNode("z:Description", WS.Ns).InnerText,
-                    EAN = Node.SelectSingleNode("z:EAN", WS.Ns).InnerText,
                     UOM = Node.SelectSingleNode("z:UOM", WS.Ns).InnerText,
                     QtyPer = int.Parse(Node.SelectSingleNode("z:QtyPer", WS.Ns).InnerText),
                     PickBin = Node.SelectSingleNode("z:PickBin", WS.Ns).InnerText,

@@ -62,7 +62,7 @@ namespace NavWSStub
         {
             lock (data)
             {
-                return Stock(location, bin).Where(s => (string)s.Attribute("Item") == itemNo).Sum(s => (int)s.Attribute("Qty"));
+                return Held(location, bin, itemNo);
             }
         }
 
@@ -197,6 +197,11 @@ namespace NavWSStub
             return data.Elements("Stock").Where(s => (string)s.Attribute("Location") == location && (string)s.Attribute("Bin") == bin);
         }
 
+        int Held(string location, string bin, string itemNo)
+        {
+            return Stock(location, bin).Where(s => (string)s.Attribute("Item") == itemNo).Sum(s => (int)s.Attribute("Qty"));
+        }
+
         /// <summary>The bin content of item in bin, created empty when the bin never held it.</summary>
         XElement StockOf(string location, string bin, XElement item)
         {
@@ -269,7 +274,7 @@ namespace NavWSStub
                 XElement pick = item.Elements("PickBin").FirstOrDefault(p => (string)p.Attribute("Location") == location);
                 if (pick == null)
                     continue;
-                int held = (int)StockOf(location, (string)pick.Attribute("Bin"), item).Attribute("Qty");
+                int held = Held(location, (string)pick.Attribute("Bin"), item.Attribute("No").Value);
                 if (held >= (int)pick.Attribute("Min"))
                     continue;
                 int needed = OpenLines(data).Where(l => (string)l.Attribute("Item") == item.Attribute("No").Value
@@ -373,8 +378,9 @@ namespace NavWSStub
                 int qty = group.Sum(p => p.Qty);
                 if (group.Any(p => p.Qty < 0 || p.Qty > ToPick(p.Line)))
                     throw new Fault("Quantité préparée invalide pour l'article " + item.Attribute("No").Value + ".");
-                if ((int)StockOf(location, bin, item).Attribute("Qty") < qty)
-                    throw new Fault("L'emplacement " + bin + " ne contient que " + (int)StockOf(location, bin, item).Attribute("Qty") + " " + item.Attribute("No").Value + ".");
+                int held = Held(location, bin, item.Attribute("No").Value);
+                if (held < qty)
+                    throw new Fault("L'emplacement " + bin + " ne contient que " + held + " " + item.Attribute("No").Value + ".");
             }
             foreach (var p in posts)
             {
