@@ -2,6 +2,7 @@ using NavWMS.Process;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 using System.Xml;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -34,7 +35,7 @@ namespace NavWMS.Pages
         {
             MemoryStream output = new MemoryStream();
             NavWS nav = new NavWS();
-            string request = nav.NewRequest("<wsp:GetPickingToReorder><wsp:locationCode>" + MySetup.Location + "</wsp:locationCode><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetPickingToReorder>",
+            string request = nav.NewRequest("<wsp:GetPickingToReorder><wsp:locationCode>" + SecurityElement.Escape(MySetup.Location) + "</wsp:locationCode><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetPickingToReorder>",
                             "xmlns:wsp=\"urn:microsoft-dynamics-schemas/codeunit/WSPDA\" " +
                                      "xmlns:x50=\"urn:microsoft-dynamics-nav/xmlports/x50030\"");
             output = await nav.SendAsyncRequest(request, "Codeunit/WSPDA", "GetPickingToReorder", MySetup);
@@ -102,7 +103,7 @@ namespace NavWMS.Pages
             else
             {
                 StreamReader reader = new StreamReader(output);
-                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + reader.ReadToEnd().Substring(6), "OK");
+                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + reader.ReadToEnd().PadRight(6).Substring(6), "OK");
             }
 
             // This is set on every path, including after an error alert.
@@ -113,6 +114,8 @@ namespace NavWMS.Pages
                 if (myApproPickingList.SelectedItem != null) {
                     myApproPicking mySelect = myApproPickingList.SelectedItem as myApproPicking;
                     Navigation.PushAsync(new ApproPickingInfo(ref MySetup, mySelect.Ref, mySelect.Qte));
+                    // Clearing the selection lets the same row be tapped again.
+                    myApproPickingList.SelectedItem = null;
                 }
             };
         }

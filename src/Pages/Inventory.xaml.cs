@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using NavWMS.Process;
 using Xamarin.Forms.Xaml;
 
@@ -38,7 +39,7 @@ namespace NavWMS.Pages
 
             NavWS WS = new NavWS();
             string Params = "";
-            WS.AddValue(ref Params, "wsp:locationCode", MySetup.Location);
+            WS.AddValue(ref Params, "wsp:locationCode", SecurityElement.Escape(MySetup.Location));
             WS.AddValue(ref Params, "wsp:binCode", Bin.Text);
             WS.AddValue(ref Params, "wsp:itemNo", CurrItem.No);
             WS.AddValue(ref Params, "wsp:qty", Qty.ToString());

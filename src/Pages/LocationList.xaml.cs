@@ -81,7 +81,7 @@ namespace NavWMS.Pages
 
 				myStreamReader = new System.IO.StreamReader(ms);
 
-				await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + myStreamReader.ReadToEnd().Substring(6), "OK");
+				await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + myStreamReader.ReadToEnd().PadRight(6).Substring(6), "OK");
 			}
 
 			// Runs on every path, so after a failed call or a parse error the list stays empty, or

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using NavWMS.Process;
 using Xamarin.Forms.Xaml;
 
@@ -37,7 +38,7 @@ namespace NavWMS.Pages
 
             NavWS WS = new NavWS();
             string Params = "";
-            WS.AddValue(ref Params, "wsp:locationCode", MySetup.Location);
+            WS.AddValue(ref Params, "wsp:locationCode", SecurityElement.Escape(MySetup.Location));
             WS.AddValue(ref Params, "wsp:fromBin", From.Text);
             WS.AddValue(ref Params, "wsp:toBin", To.Text);
             if (await Post("MoveBin", Params))

@@ -74,7 +74,7 @@ namespace NavWMS.Pages
             else
             {
                 StreamReader MyReader = new StreamReader(MyStream);
-                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + MyReader.ReadToEnd().Substring(6), "OK");
+                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + MyReader.ReadToEnd().PadRight(6).Substring(6), "OK");
             }
             // The list is bound only after it is filled, because a plain List does not notify the
             // ListView of later additions. On any error it stays empty.

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Xml;
 using System.Xml.XPath;
 using Xamarin.Forms;
@@ -37,7 +38,7 @@ namespace NavWMS.Pages
         {
             MemoryStream ResponseStream = new MemoryStream();
             NavWS WS = new NavWS();
-            string RequestedStoreText = @"<wsp:GetBinContent><wsp:locationCode>" + MySetup.Location + @"</wsp:locationCode><wsp:binType>1</wsp:binType><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetBinContent>";
+            string RequestedStoreText = @"<wsp:GetBinContent><wsp:locationCode>" + SecurityElement.Escape(MySetup.Location) + @"</wsp:locationCode><wsp:binType>1</wsp:binType><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetBinContent>";
             string Request = WS.NewRequest(RequestedStoreText, @"xmlns:wsp=""urn:microsoft-dynamics-schemas/codeunit/WSPDA"" xmlns:x50=""urn:microsoft-dynamics-nav/xmlports/x50030""");
             ResponseStream = await WS.SendAsyncRequest(Request, @"Codeunit/WSPDA", @"GetBinContent", MySetup);
 
@@ -80,9 +81,9 @@ namespace NavWMS.Pages
             else
             {
                 StreamReader readResult = new StreamReader(ResponseStream);
-                // The first six characters of the error body are dropped, so the body must be at
-                // least that long.
-                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + readResult.ReadToEnd().Substring(6), "OK");
+                // The first six characters of the error body ("ERROR ") are dropped; a shorter
+                // body shows nothing.
+                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + readResult.ReadToEnd().PadRight(6).Substring(6), "OK");
             }
 
             // Only the exact text "0" is hidden, so a value such as "0.00" still shows. This runs

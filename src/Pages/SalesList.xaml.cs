@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Xml;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -76,7 +77,7 @@ namespace NavWMS.Pages
             // The picker code is inserted into the request body as is; the x50 namespace must
             // match the one used to read the SalesHeader nodes below.
             req = WS.NewRequest("<wsp:GetOrderToPick>" +
-                                "<wsp:codePrep>" + MySetup.Picker + "</wsp:codePrep>" +
+                                "<wsp:codePrep>" + SecurityElement.Escape(MySetup.Picker) + "</wsp:codePrep>" +
                                 "<wsp:xmlOrdersToPick><x50:SalesHeader/></wsp:xmlOrdersToPick>" +
                                 "</wsp:GetOrderToPick>",
                                 "xmlns:wsp=\"urn:microsoft-dynamics-schemas/codeunit/WSPDA\"" +
@@ -212,7 +213,7 @@ namespace NavWMS.Pages
             else
             {
                 StreamReader sr = new StreamReader(ResponseStream);
-                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + sr.ReadToEnd().Substring(6), "OK");
+                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + sr.ReadToEnd().PadRight(6).Substring(6), "OK");
             }
             
             // The last pick is never followed by a different PickingNo, so it is stored here after
@@ -390,8 +391,8 @@ namespace NavWMS.Pages
         }
 
         /// <summary>
-        /// Navigation opens the selected pick with every group whose PickNo contains the selected
-        /// order's pick number.
+        /// Navigation opens the selected pick with every group whose PickNo is the selected order's
+        /// pick number.
         /// </summary>
         public async void OnCollectionViewSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -402,12 +403,13 @@ namespace NavWMS.Pages
 
             if (currSel != null)
             {
-                // Contains is a substring test, so a pick number that is part of a longer one
-                // matches both groups.
-                mySalesOrdersSel = mySalesOrders.Where(x=> x.PickNo.Contains(currSel.PickNo)).ToList();                    
-            }
+                mySalesOrdersSel = mySalesOrders.Where(x=> x.PickNo == currSel.PickNo).ToList();                    
 
-            await Navigation.PushAsync(new SalesOrder(ref MySetup, ref mySalesOrdersSel));     
+                await Navigation.PushAsync(new SalesOrder(ref MySetup, ref mySalesOrdersSel));     
+                // Clearing the selection raises this event again with no selection, which opens
+                // nothing, and lets the same order be tapped again.
+                mySalesList.SelectedItem = null;
+            }
         }
 
         private async void PickClicked(List<OrderListGroup> mySalesOrdersSel)

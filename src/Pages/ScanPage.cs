@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Xml;
@@ -68,7 +69,7 @@ namespace NavWMS.Pages
 
             NavWS WS = new NavWS();
             string Params = "";
-            WS.AddValue(ref Params, "wsp:locationCode", MySetup.Location);
+            WS.AddValue(ref Params, "wsp:locationCode", SecurityElement.Escape(MySetup.Location));
             WS.AddValue(ref Params, "wsp:itemRef", Field.Text);
             WS.AddValue(ref Params, "wsp:xmlItem", "<x50:Item/>");
             try
@@ -163,7 +164,7 @@ namespace NavWMS.Pages
             List<myTransit> Content = new List<myTransit>();
             NavWS WS = new NavWS();
             string Params = "";
-            WS.AddValue(ref Params, "wsp:locationCode", MySetup.Location);
+            WS.AddValue(ref Params, "wsp:locationCode", SecurityElement.Escape(MySetup.Location));
             WS.AddValue(ref Params, "wsp:binCode", Bin);
             WS.AddValue(ref Params, "wsp:xmlBinContent", "<x50:BinContent/>");
             try
@@ -216,11 +217,11 @@ namespace NavWMS.Pages
         {
             NavWS WS = new NavWS();
             string Params = "";
-            WS.AddValue(ref Params, "wsp:locationCode", MySetup.Location);
+            WS.AddValue(ref Params, "wsp:locationCode", SecurityElement.Escape(MySetup.Location));
             WS.AddValue(ref Params, "wsp:itemNo", ItemNo);
             WS.AddValue(ref Params, "wsp:qty", Qty.ToString());
-            WS.AddValue(ref Params, "wsp:fromBin", FromBin);
-            WS.AddValue(ref Params, "wsp:toBin", ToBin);
+            WS.AddValue(ref Params, "wsp:fromBin", SecurityElement.Escape(FromBin));
+            WS.AddValue(ref Params, "wsp:toBin", SecurityElement.Escape(ToBin));
             return Post("MoveItem", Params);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -39,7 +40,7 @@ namespace NavWMS.Pages
         {
             System.IO.MemoryStream vGDInLines;
             NavWS WS = new NavWS();
-            string vSOAP = WS.NewRequest("<wsp:GetBinContentTransit><wsp:locationCode>" + MySetup.Location + "</wsp:locationCode><wsp:binCode>" + MySetup.Picker + "</wsp:binCode><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetBinContentTransit>", "xmlns:wsp=\"urn:microsoft-dynamics-schemas/codeunit/WSPDA\" xmlns:x50=\"urn:microsoft-dynamics-nav/xmlports/x50030\"");
+            string vSOAP = WS.NewRequest("<wsp:GetBinContentTransit><wsp:locationCode>" + SecurityElement.Escape(MySetup.Location) + "</wsp:locationCode><wsp:binCode>" + SecurityElement.Escape(MySetup.Picker) + "</wsp:binCode><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetBinContentTransit>", "xmlns:wsp=\"urn:microsoft-dynamics-schemas/codeunit/WSPDA\" xmlns:x50=\"urn:microsoft-dynamics-nav/xmlports/x50030\"");
             vGDInLines = await WS.SendAsyncRequest(vSOAP, "Codeunit/WSPDA", "GetBinContentTransit", MySetup);
             //Fin du SOAP
 
@@ -80,9 +81,9 @@ namespace NavWMS.Pages
             else
             {
                 System.IO.StreamReader r = new System.IO.StreamReader(vGDInLines);
-                // The first six characters of the error text are skipped, and text shorter than
-                // that throws.
-                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + r.ReadToEnd().Substring(6), "OK");
+                // The first six characters of the error text ("ERROR ") are skipped; a shorter
+                // text shows nothing.
+                await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + r.ReadToEnd().PadRight(6).Substring(6), "OK");
             }
 
             // Only a quantity whose text is exactly "0" is hidden. The list is filled even when
@@ -96,6 +97,9 @@ namespace NavWMS.Pages
                     var LineSelectected = myTransitList.SelectedItem as myTransit;
                     // The quantity text must be a whole number, or Convert.ToInt32 throws.
                     Navigation.PushAsync(new MoveItemPutScanRef(ref MySetup, true, LineSelectected.EAN, Convert.ToInt32(LineSelectected.Qte)));
+                    // Clearing the selection raises ItemSelected again with no selected item,
+                    // which the null check above skips, and lets the same row be tapped again.
+                    myTransitList.SelectedItem = null;
                 }
             };
         }

@@ -65,21 +65,22 @@ namespace NavWMS.Process
                 requestWriter.Write(XmlRequest);
                 requestWriter.Close();
 
-                HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
-
-                if (webResponse.StatusCode== HttpStatusCode.OK)
+                using (HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse())
                 {
-                    StreamReader responseReader = new StreamReader(webResponse.GetResponseStream());
-                    MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(responseReader.ReadToEnd()));
+                    if (webResponse.StatusCode== HttpStatusCode.OK)
+                    {
+                        StreamReader responseReader = new StreamReader(webResponse.GetResponseStream());
+                        MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(responseReader.ReadToEnd()));
 
-                    RespStream = Stream;
-                    return true;
-                }
-                else
-                {
-                    MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(webResponse.StatusDescription));
-                    RespStream = Stream;
-                    return false;
+                        RespStream = Stream;
+                        return true;
+                    }
+                    else
+                    {
+                        MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(webResponse.StatusDescription));
+                        RespStream = Stream;
+                        return false;
+                    }
                 }
 
             }
@@ -94,8 +95,11 @@ namespace NavWMS.Process
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
 
-                        StreamReader responseReader = new StreamReader(Wex.Response.GetResponseStream());
-                        string resp = responseReader.ReadToEnd();
+                        string resp;
+                        using (StreamReader responseReader = new StreamReader(Wex.Response.GetResponseStream()))
+                        {
+                            resp = responseReader.ReadToEnd();
+                        }
 
                         doc.LoadXml(resp);
                         XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
@@ -125,6 +129,11 @@ namespace NavWMS.Process
                     RespStream = Stream;
                     return false;
                 }
+            }
+            catch (Exception Ex)
+            {
+                RespStream = new MemoryStream(Encoding.UTF8.GetBytes(Ex.Message));
+                return false;
             }
         }
         /// <summary>
@@ -185,8 +194,11 @@ namespace NavWMS.Process
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
 
-                        StreamReader responseReader = new StreamReader(Wex.Response.GetResponseStream());
-                        string resp = responseReader.ReadToEnd();
+                        string resp;
+                        using (StreamReader responseReader = new StreamReader(Wex.Response.GetResponseStream()))
+                        {
+                            resp = responseReader.ReadToEnd();
+                        }
 
                         doc.LoadXml(resp);
                         XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
@@ -208,6 +220,10 @@ namespace NavWMS.Process
                     return new MemoryStream(Encoding.UTF8.GetBytes("ERROR " + GEx.Message + " " + Wex.Message));
                 }
             }
+            catch (Exception Ex)
+            {
+                return new MemoryStream(Encoding.UTF8.GetBytes("ERROR " + Ex.Message));
+            }
         }
 
         /// <summary>
@@ -225,9 +241,8 @@ namespace NavWMS.Process
                 return false;
             }
 
-            // Substring(0, 5) throws on responses shorter than five characters; a response
-            // starting with "error" in any case counts as failure.
-            if (strResp.Substring(0, 5).ToLower() == "error")
+            // A response starting with "error" in any case counts as failure.
+            if (strResp.StartsWith("error", StringComparison.OrdinalIgnoreCase))
             {
                 respStr.Position = 0;
                 return false;
@@ -284,7 +299,7 @@ namespace NavWMS.Process
             MemoryStream ms = await SendAsyncRequest(Req, "Codeunit/WSPDA", Operation, MySetup);
             if (!RespOk(ms))
             {
-                throw new Exception(new StreamReader(ms).ReadToEnd().Substring(6));
+                throw new Exception(new StreamReader(ms).ReadToEnd().PadRight(6).Substring(6));
             }
 
             XmlDocument doc = new XmlDocument();

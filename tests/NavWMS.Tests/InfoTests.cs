@@ -34,6 +34,8 @@ namespace NavWMS.Tests
             s.Tap("Réappro");
             s.Tap("Appro picking");
             s.Tap("70002");
+            s.Do("back");
+            s.Tap("70002");
             Assert.Contains("=== Appro picking ===", s.Last);
             Assert.Contains("Quantité à réapprovisionner : 37", s.Last);
             Assert.Contains("R-10-02 | 80", s.Last);

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace NavWMS.Tests
@@ -93,6 +95,21 @@ namespace NavWMS.Tests
             using var t = new Session(location: "NANTES");
             t.Tap("Réception marchandise");
             Assert.Contains("ALERTE Erreur : L'erreur suivante s'est produite : Magasin inconnu : NANTES", t.Tap("Produits à ranger"));
+            using var u = new Session(url: "pas une url");
+            Assert.Contains("ALERTE Erreur : L'erreur suivante s'est produite : ", u.Tap("Préparateur"));
+            Assert.DoesNotContain("EXCEPTION", u.Last);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using var empty = new HttpListener();
+            empty.Prefixes.Add(url);
+            empty.Start();
+            empty.GetContextAsync().ContinueWith(c => c.Result.Response.Close());
+            using var v = new Session(url: url + "WMS/WS/");
+            v.Tap("Réception marchandise");
+            Assert.Contains("ALERTE Erreur : L'erreur suivante s'est produite : \n", v.Tap("Produits à ranger"));
+            Assert.DoesNotContain("EXCEPTION", v.Last);
         }
     }
 }

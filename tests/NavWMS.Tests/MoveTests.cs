@@ -46,6 +46,8 @@ namespace NavWMS.Tests
             s.Tap("Réappro");
             s.Tap("Produits à ranger");
             s.Tap("70004");
+            s.Do("back");
+            s.Tap("70004");
             Assert.Contains("70004 - Agrafeuse de bureau\nQuantité :\n[2] saisie : 4\nEmplacement de rangement :\nsaisie : A-02-02 (verrouillée)", s.Last);
             s.Tap("Valider");
             Assert.Contains("=== Produits à ranger ===", s.Last);

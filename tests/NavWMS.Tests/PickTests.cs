@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace NavWMS.Tests
@@ -45,6 +47,21 @@ namespace NavWMS.Tests
             s.Tap("Valider");
             Assert.Equal(7, s.Server.Quantity("LYON", "A-02-01", "70003"));
             Assert.Contains("PK0001 | Papeterie Durand | 24 | FR | # (#FF008000)", s.Tap("Préparation commande"));
+        }
+
+        [Fact]
+        public void OrderOpensOnlyItsOwnPickAgainAfterBack()
+        {
+            string data = Path.GetTempFileName();
+            File.WriteAllText(data, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData.xml")).Replace("PK0002", "PK00011"));
+            using var s = new Session(data: data);
+            s.Tap("Préparation commande");
+            s.Tap("CV1001");
+            Assert.Contains("=== PK0001 ===", s.Last);
+            Assert.DoesNotContain("CV1003", s.Last);
+            s.Do("back");
+            Assert.Contains("=== PK0001 ===", s.Tap("CV1001"));
+            File.Delete(data);
         }
     }
 }

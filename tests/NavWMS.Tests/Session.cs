@@ -13,13 +13,15 @@ namespace NavWMS.Tests
     /// <summary>The app on the Device stand-in against a fresh WSPDA stand-in, its settings already stored.</summary>
     sealed class Session : IDisposable
     {
-        public readonly WSPDAServer Server = new WSPDAServer();
+        public readonly WSPDAServer Server;
         readonly string properties = Path.GetTempFileName();
         public readonly Screen Screen;
         public string Last;
 
-        public Session(string picker = "JULIE", string location = "LYON", string url = null)
+        /// <summary>data: the stand-in's data file, SampleData.xml when null.</summary>
+        public Session(string picker = "JULIE", string location = "LYON", string url = null, string data = null)
         {
+            Server = new WSPDAServer(dataFile: data);
             Server.Start();
             var settings = new System.Collections.Generic.Dictionary<string, string>
             {
