@@ -1,12 +1,9 @@
 using System;
 using System.Text;
 using System.IO;
-using System.IO.Compression;
 using System.Xml;
 using System.Net;
 using System.Threading.Tasks;
-
-using NavWMS.Process;
 
 
 namespace NavWMS.Process
@@ -70,15 +67,12 @@ namespace NavWMS.Process
                     if (webResponse.StatusCode== HttpStatusCode.OK)
                     {
                         StreamReader responseReader = new StreamReader(webResponse.GetResponseStream());
-                        MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(responseReader.ReadToEnd()));
-
-                        RespStream = Stream;
+                        RespStream = new MemoryStream(Encoding.UTF8.GetBytes(responseReader.ReadToEnd()));
                         return true;
                     }
                     else
                     {
-                        MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(webResponse.StatusDescription));
-                        RespStream = Stream;
+                        RespStream = new MemoryStream(Encoding.UTF8.GetBytes(webResponse.StatusDescription));
                         return false;
                     }
                 }
@@ -114,19 +108,16 @@ namespace NavWMS.Process
                         // reports both messages.
                         if (XmlRootNode.SelectSingleNode("/s:Envelope/s:Body/s:Fault/detail", ns) != null)
                         {
-                            MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(XmlRootNode.SelectSingleNode("/s:Envelope/s:Body/s:Fault/detail/e:string", ns).InnerText));
-                            RespStream = Stream;
+                            RespStream = new MemoryStream(Encoding.UTF8.GetBytes(XmlRootNode.SelectSingleNode("/s:Envelope/s:Body/s:Fault/detail/e:string", ns).InnerText));
                             return false;
                         }
                     }
-                    MemoryStream Streamdef = new MemoryStream(Encoding.UTF8.GetBytes(Wex.Message));
-                    RespStream = Streamdef;
+                    RespStream = new MemoryStream(Encoding.UTF8.GetBytes(Wex.Message));
                     return false;
                 }
                 catch (Exception GEx)
                 {
-                    MemoryStream Stream = new MemoryStream(Encoding.UTF8.GetBytes(GEx.Message + " " + Wex.Message));
-                    RespStream = Stream;
+                    RespStream = new MemoryStream(Encoding.UTF8.GetBytes(GEx.Message + " " + Wex.Message));
                     return false;
                 }
             }
@@ -174,7 +165,7 @@ namespace NavWMS.Process
                 {
                     using (Stream rd = webResponse.GetResponseStream())
                     {
-                        MemoryStream MemStream = new System.IO.MemoryStream(); ;
+                        MemoryStream MemStream = new MemoryStream();
 
                         await rd.CopyToAsync(MemStream);
                         // Rewinds the copy so callers read from the start.
@@ -232,7 +223,7 @@ namespace NavWMS.Process
         /// </summary>
         public Boolean RespOk(MemoryStream respStr)
         {
-            StreamReader sr = new StreamReader((Stream)respStr);
+            StreamReader sr = new StreamReader(respStr);
             string strResp = sr.ReadToEnd();
 
             if (String.IsNullOrEmpty(strResp))
