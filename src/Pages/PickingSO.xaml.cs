@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using System.Timers;
-using static System.Net.Mime.MediaTypeNames;
-using NavWMS.Pages;
-using static Xamarin.Forms.Internals.Profile;
-using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace NavWMS.Pages
 {

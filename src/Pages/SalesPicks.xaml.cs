@@ -7,9 +7,6 @@ namespace NavWMS.Pages
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	using System.Net.Http;
-	using System.Xml.Serialization;
-
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public class SalesLines : INotifyPropertyChanged
 	{
