@@ -86,19 +86,19 @@ namespace NavWMS.Pages
 
 			// Runs on every path, so after a failed call or a parse error the list stays empty, or
 			// keeps the stores read before the error.
-			myLoctionList.ItemsSource = locationslist;
+			myLocationList.ItemsSource = locationslist;
 
 			// Each call of this method attaches one more handler.
-			myLoctionList.ItemSelected += (sender, e) =>
+			myLocationList.ItemSelected += (sender, e) =>
 			{
-				if (myLoctionList.SelectedItem != null)
+				if (myLocationList.SelectedItem != null)
 				{
-					Location s = myLoctionList.SelectedItem as Location;
+					Location s = myLocationList.SelectedItem as Location;
 					MySetup.SetLocation(s.Code,s.SalesBin,s.PurchBin,s.TransitBin);
 					// Clearing the selection raises ItemSelected again with no selected item,
 					// which the null check above skips. It also lets the same store be picked
 					// again later.
-					myLoctionList.SelectedItem = null;
+					myLocationList.SelectedItem = null;
                     Navigation.PopAsync();
 				}
 			};

@@ -38,20 +38,20 @@ namespace NavWMS.Pages
         /// </summary>
         public async void GetTransitList()
         {
-            System.IO.MemoryStream vGDInLines;
+            System.IO.MemoryStream vResponse;
             NavWS WS = new NavWS();
             string vSOAP = WS.NewRequest("<wsp:GetBinContentTransit><wsp:locationCode>" + SecurityElement.Escape(MySetup.Location) + "</wsp:locationCode><wsp:binCode>" + SecurityElement.Escape(MySetup.Picker) + "</wsp:binCode><wsp:xmlBinContent><x50:BinContent /></wsp:xmlBinContent></wsp:GetBinContentTransit>", "xmlns:wsp=\"urn:microsoft-dynamics-schemas/codeunit/WSPDA\" xmlns:x50=\"urn:microsoft-dynamics-nav/xmlports/x50030\"");
-            vGDInLines = await WS.SendAsyncRequest(vSOAP, "Codeunit/WSPDA", "GetBinContentTransit", MySetup);
+            vResponse = await WS.SendAsyncRequest(vSOAP, "Codeunit/WSPDA", "GetBinContentTransit", MySetup);
             //Fin du SOAP
 
-            if (WS.RespOk(vGDInLines))
+            if (WS.RespOk(vResponse))
             {
                 try
                 {
                     XmlDocument doc = new XmlDocument();
                     // With no resolver, loading never fetches external DTDs or entities.
                     doc.XmlResolver = null;
-                    doc.Load(vGDInLines);//Chargement du SOAP dans le XmlDocument
+                    doc.Load(vResponse);//Chargement du SOAP dans le XmlDocument
                     XmlNamespaceManager nsmgr = new XmlNamespaceManager(doc.NameTable);
                     nsmgr.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
                     nsmgr.AddNamespace("x", "urn:microsoft-dynamics-schemas/codeunit/WSPDA");
@@ -80,7 +80,7 @@ namespace NavWMS.Pages
             }
             else
             {
-                System.IO.StreamReader r = new System.IO.StreamReader(vGDInLines);
+                System.IO.StreamReader r = new System.IO.StreamReader(vResponse);
                 // The first six characters of the error text ("ERROR ") are skipped; a shorter
                 // text shows nothing.
                 await DisplayAlert("Erreur", "L'erreur suivante s'est produite : " + r.ReadToEnd().PadRight(6).Substring(6), "OK");
@@ -94,9 +94,9 @@ namespace NavWMS.Pages
                 if (myTransitList.SelectedItem != null)
                 {
                     // get the selected item
-                    var LineSelectected = myTransitList.SelectedItem as myTransit;
+                    var LineSelected = myTransitList.SelectedItem as myTransit;
                     // The quantity text must be a whole number, or Convert.ToInt32 throws.
-                    Navigation.PushAsync(new MoveItemPutScanRef(ref MySetup, true, LineSelectected.EAN, Convert.ToInt32(LineSelectected.Qte)));
+                    Navigation.PushAsync(new MoveItemPutScanRef(ref MySetup, true, LineSelected.EAN, Convert.ToInt32(LineSelected.Qte)));
                     // Clearing the selection raises ItemSelected again with no selected item,
                     // which the null check above skips, and lets the same row be tapped again.
                     myTransitList.SelectedItem = null;
